@@ -134,6 +134,26 @@ public class CommonTests : IDisposable
     }
 
     [Fact]
+    public void ListedPathsGiveTheirLastPart()
+    {
+        string src = Dir + @"\src";
+        Make(@"src\top.txt");
+        Make(@"src\a\x.txt");
+        Make(@"src\a\b\y.log");
+        Directory.CreateDirectory(src + @"\!keep");
+        Directory.CreateDirectory(src + @"\empty\inner");
+        Assert.Equal(new[] { "top.txt", "x.txt", "y.log" }, Sorted(Common.GetFileNames(src)));
+
+        Assert.True(Common.DeleteEmptyDirectories(src, true, true));
+        Assert.True(Directory.Exists(src + @"\!keep"));
+        Assert.False(Directory.Exists(src + @"\empty"));
+
+        // Only the files of subfolders are copied, all into the one folder.
+        Assert.True(Common.CopyFilesWithoutStructure(src, Dir + @"\dst"));
+        Assert.Equal(new[] { "x.txt", "y.log" }, Sorted(Common.GetFileNames(Dir + @"\dst")));
+    }
+
+    [Fact]
     public void FileOperations()
     {
         string photo = Make("photo.jpg", "p");

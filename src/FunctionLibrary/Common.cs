@@ -10,7 +10,7 @@ namespace FunctionLibrary
 	
 	/// <summary>
 	/// Static helpers for paths, strings, arrays and form controls. Paths are split on backslashes
-	/// only.
+	/// only, but for the last part of a listed path, which is taken with either separator.
 	/// </summary>
 	public class Common
 	{		
@@ -65,7 +65,7 @@ namespace FunctionLibrary
 				// When ExcludeExclamations is true, a folder whose own name starts with "!" is
 				// skipped whole, and nothing beneath it is cleaned. With Recursive false, only
 				// direct children that are already empty are removed.
-				if((ExcludeExclamations == true && GetStringAfter(strDir, "\\").StartsWith("!") == false) || (ExcludeExclamations == false))
+				if((ExcludeExclamations == true && Path.GetFileName(strDir).StartsWith("!") == false) || (ExcludeExclamations == false))
 				{
 					if(Recursive == true)
 						DeleteEmptyDirectories(strDir, Recursive, ExcludeExclamations);
@@ -501,7 +501,7 @@ namespace FunctionLibrary
 			//loop through array
 			foreach(string File in aryFiles) {
 				//strip off the parent directories
-                aryFiles[i] = GetStringAfter(File, "\\");
+                aryFiles[i] = Path.GetFileName(File);
 				i++;
 			}
 
@@ -639,7 +639,7 @@ namespace FunctionLibrary
 				foreach(string SourceFile in Directory.GetFiles(SourceDir)) {
 					// Everything lands flat in Destination. Files with the same name overwrite
 					// each other, and the last one copied wins.
-					File.Copy(SourceFile, Destination + "\\" + SourceFile.Remove(0, SourceFile.LastIndexOf("\\") + 1), true);
+					File.Copy(SourceFile, Destination + "\\" + Path.GetFileName(SourceFile), true);
 				}
 
 			}
