@@ -86,16 +86,19 @@ public class SmartphoneFileCopy {
             strSourceFile = strLowestCommonDir + strFile;
             strDestinationFile = strDestinationDir + @"\" + strFile;
             System.IO.FileInfo objSourceFile = new System.IO.FileInfo(strSourceFile);
-            AppStart.frmProgressBar.objProgressBar.Value = 0;
-            // The bar counts whole kilobytes. A 5,000-byte file gives a maximum of 4, and anything
-            // under 1,024 bytes would give 0, so 1 is used.
-            AppStart.frmProgressBar.objProgressBar.Maximum = Convert.ToInt32(objSourceFile.Length / 1024);
-            if (objSourceFile.Length < 1024) {
-                AppStart.frmProgressBar.objProgressBar.Maximum = 1;
-            }
-            AppStart.frmProgressBar.lblLine1.Text = objSourceFile.Name;
-            AppStart.frmProgressBar.lblLine2.Text = strDestinationFile;
-            AppStart.frmProgressBar.Text = strTransferMode + " " + intFileNumber + " of " + aryFilesToTransfer.Length.ToString();
+            // The form belongs to the UI thread, so its controls are changed there.
+            AppStart.frmProgressBar.Invoke((MethodInvoker)(() => {
+                AppStart.frmProgressBar.objProgressBar.Value = 0;
+                // The bar counts whole kilobytes. A 5,000-byte file gives a maximum of 4, and anything
+                // under 1,024 bytes would give 0, so 1 is used.
+                AppStart.frmProgressBar.objProgressBar.Maximum = Convert.ToInt32(objSourceFile.Length / 1024);
+                if (objSourceFile.Length < 1024) {
+                    AppStart.frmProgressBar.objProgressBar.Maximum = 1;
+                }
+                AppStart.frmProgressBar.lblLine1.Text = objSourceFile.Name;
+                AppStart.frmProgressBar.lblLine2.Text = strDestinationFile;
+                AppStart.frmProgressBar.Text = strTransferMode + " " + intFileNumber + " of " + aryFilesToTransfer.Length.ToString();
+            }));
 
             // The registry key is re-read before every file, so a mismatch calls TrialVersion once
             // per file.
@@ -153,11 +156,13 @@ public class SmartphoneFileCopy {
                 int intCompleatedKb = Convert.ToInt32(Common.GetStringBefore(strOutput, "/"));
                 // The reported kilobytes can exceed the rounded-down maximum, so the value is
                 // clamped.
-                if (intCompleatedKb > AppStart.frmProgressBar.objProgressBar.Maximum) {
-                    AppStart.frmProgressBar.objProgressBar.Value = AppStart.frmProgressBar.objProgressBar.Maximum;
-                } else {
-                    AppStart.frmProgressBar.objProgressBar.Value = intCompleatedKb;
-                }
+                AppStart.frmProgressBar.Invoke((MethodInvoker)(() => {
+                    if (intCompleatedKb > AppStart.frmProgressBar.objProgressBar.Maximum) {
+                        AppStart.frmProgressBar.objProgressBar.Value = AppStart.frmProgressBar.objProgressBar.Maximum;
+                    } else {
+                        AppStart.frmProgressBar.objProgressBar.Value = intCompleatedKb;
+                    }
+                }));
             }
         }
         // Joining ensures all output is in the file before checking for the final "ok".
@@ -173,7 +178,7 @@ public class SmartphoneFileCopy {
                 Environment.Exit(0);
             }
         }else{
-            AppStart.frmProgressBar.objProgressBar.Value = AppStart.frmProgressBar.objProgressBar.Maximum;
+            AppStart.frmProgressBar.Invoke((MethodInvoker)(() => AppStart.frmProgressBar.objProgressBar.Value = AppStart.frmProgressBar.objProgressBar.Maximum));
             Thread.Sleep(30);
             // The source is deleted only in move mode and only after an "ok" result.
             if (blnMoveMode) {

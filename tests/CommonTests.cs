@@ -65,6 +65,9 @@ public class CommonTests : IDisposable
         Assert.Equal(@"\a\", Common.TrimStringEnd(@"\a\\", @"\"));
         Assert.Equal(@"\a", Common.TrimStringEnd(@"\a", @"\"));
         Assert.Equal(@"\a\", Common.TrimStringEnd(@"\a\", ""));
+        // Not found must not pass for a match when Str is one character shorter than SubStr.
+        Assert.Equal("", Common.TrimStringEnd("", @"\"));
+        Assert.Equal("", Common.TrimString("x", "x"));
     }
 
     [Fact]
@@ -148,9 +151,9 @@ public class CommonTests : IDisposable
         Assert.True(Directory.Exists(src + @"\!keep"));
         Assert.False(Directory.Exists(src + @"\empty"));
 
-        // Only the files of subfolders are copied, all into the one folder.
+        // The files of the folder and of all its subfolders are copied, all into the one folder.
         Assert.True(Common.CopyFilesWithoutStructure(src, Dir + @"\dst"));
-        Assert.Equal(new[] { "x.txt", "y.log" }, Sorted(Common.GetFileNames(Dir + @"\dst")));
+        Assert.Equal(new[] { "top.txt", "x.txt", "y.log" }, Sorted(Common.GetFileNames(Dir + @"\dst")));
     }
 
     [Fact]
@@ -182,6 +185,8 @@ public class CommonTests : IDisposable
         Make(@"in\c.txt", "x size=6\n");
         Assert.Equal("size=4 two", Common.StringExtract(a, "size="));
         Assert.Equal("", Common.StringExtract(a, "absent"));
+        // Both calls have let go of the file.
+        File.Open(a, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
 
         Common.SearchFilesForString(Dir + @"\in", Dir + @"\found.txt", "size=");
         Assert.Equal(new[] { "size=4 two", "x size=6" }, Sorted(File.ReadAllLines(Dir + @"\found.txt")));

@@ -33,7 +33,7 @@ public class ProgramTests : IDisposable
     }
 
     /// <summary>
-    /// Runs a job's scenario from a clean start, up to three times. The program changes its windows
+    /// Runs a job's scenario from a clean start, up to three times. The program opens its dialogs
     /// from its copy thread, and under Mono that now and then loses a click or stops the program
     /// (seen here: BadWindow errors, a GDI+ error in painting a label, a malloc abort). A broken
     /// job fails every time.

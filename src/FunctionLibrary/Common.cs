@@ -328,7 +328,7 @@ namespace FunctionLibrary
 				Str = Str.Substring(SubStr.Length);
 
             //if the substr is on at the end and it appears on on the end then trim
-			if(Str.LastIndexOf(SubStr) == Str.Length - SubStr.Length)
+			if(Str.EndsWith(SubStr))
 				Str = Str.Substring(0, Str.Length - SubStr.Length);
 			
 			return Str;
@@ -342,7 +342,7 @@ namespace FunctionLibrary
                 return Str;
 
             //if the substr is at the end and it appears on on the end then trim
-			if(Str.LastIndexOf(SubStr) == Str.Length - SubStr.Length)
+			if(Str.EndsWith(SubStr))
 				Str = Str.Substring(0, Str.Length - SubStr.Length);
 			
 			return Str;
@@ -588,14 +588,17 @@ namespace FunctionLibrary
 				strLine = objStream.ReadLine();
 
 				//check that the line is not empty, return empty string if it is
-				if (strLine == null) 
+				if (strLine == null) {
+					objStream.Close();
 					return "";
+				}
 
 				//check if line has string
 				if(strLine.IndexOf(SearchText) < 0)
 					strLine = "";
 			}
 
+			objStream.Close();
 			return strLine;
 
 		}
@@ -605,17 +608,19 @@ namespace FunctionLibrary
 			//open up the destination file
 			StreamWriter objOutStream = File.CreateText(DestinationFile);
 
-			//loop over the dir
-			foreach(string Dir in Directory.GetFiles(SearchDir)) {
-				// Only files directly inside SearchDir are searched. At most one line is written
-				// per file, and DestinationFile is overwritten.
-				string strLine = StringExtract(Dir, SearchText);
+			try {
+				//loop over the dir
+				foreach(string Dir in Directory.GetFiles(SearchDir)) {
+					// Only files directly inside SearchDir are searched. At most one line is written
+					// per file, and DestinationFile is overwritten.
+					string strLine = StringExtract(Dir, SearchText);
 
-				if(StringExtract(Dir, SearchText) != "")
-					objOutStream.WriteLine(strLine);
+					if(StringExtract(Dir, SearchText) != "")
+						objOutStream.WriteLine(strLine);
+				}
+			} finally {
+				objOutStream.Close();
 			}
-
-			objOutStream.Close();
 
 		}
 
@@ -634,14 +639,14 @@ namespace FunctionLibrary
 
 				//recursive call
 				CopyFilesWithoutStructure(SourceDir, Destination);
-				
-				//copy over files
-				foreach(string SourceFile in Directory.GetFiles(SourceDir)) {
-					// Everything lands flat in Destination. Files with the same name overwrite
-					// each other, and the last one copied wins.
-					File.Copy(SourceFile, Destination + "\\" + Path.GetFileName(SourceFile), true);
-				}
 
+			}
+
+			//copy over files
+			foreach(string SourceFile in Directory.GetFiles(Source)) {
+				// Everything lands flat in Destination. Files with the same name overwrite
+				// each other, and the last one copied wins.
+				File.Copy(SourceFile, Destination + "\\" + Path.GetFileName(SourceFile), true);
 			}
 
 			return true;
