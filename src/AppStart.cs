@@ -1,15 +1,8 @@
 using System;
 using System.Windows.Forms;
 using System.IO;
-using System.Reflection;
-using System.Resources;
-using System.Security.Cryptography;	
 using Microsoft.Win32;
 	
-
-//Function Libraries
-using FunctionLibrary;
-//Function Libraries
 
 
 public class AppStart 

@@ -2,10 +2,8 @@
     using System.Drawing;
     using System.ComponentModel;
     using System.Windows.Forms;
-    using System.IO;
     using System.Resources;
     using System.Diagnostics;
-	using System.Security.Cryptography;	
 
 /// <summary>
 /// Modal unlock dialog. It closes only on a matching trial number or the licence key. The control

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Threading;
 using FunctionLibrary;
-using Microsoft.Win32;
 
 /// <summary>
 /// Runs Cecopy once per file to copy or move the command-line items to the device. All state is

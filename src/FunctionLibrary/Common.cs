@@ -5,8 +5,6 @@ namespace FunctionLibrary
 	using System.Windows.Forms;
 	using System.Xml;
 	using System.Diagnostics;
-	using System.Resources;
-	using System.Security.Cryptography;	
 	
 	/// <summary>
 	/// Static helpers for paths, strings, arrays and form controls. Paths are split on backslashes
