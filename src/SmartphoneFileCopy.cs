@@ -152,14 +152,14 @@ public class SmartphoneFileCopy {
                 strOutput = strOutput.Replace("ok", "").Trim();
                 strOutput = Common.GetStringAfter(strOutput, "k", 2).Trim();
                 strOutput = Common.GetStringBefore(strOutput, "k").Trim();
-                int intCompleatedKb = Convert.ToInt32(Common.GetStringBefore(strOutput, "/"));
+                int intCompletedKb = Convert.ToInt32(Common.GetStringBefore(strOutput, "/"));
                 // The reported kilobytes can exceed the rounded-down maximum, so the value is
                 // clamped.
                 AppStart.frmProgressBar.Invoke((MethodInvoker)(() => {
-                    if (intCompleatedKb > AppStart.frmProgressBar.objProgressBar.Maximum) {
+                    if (intCompletedKb > AppStart.frmProgressBar.objProgressBar.Maximum) {
                         AppStart.frmProgressBar.objProgressBar.Value = AppStart.frmProgressBar.objProgressBar.Maximum;
                     } else {
-                        AppStart.frmProgressBar.objProgressBar.Value = intCompleatedKb;
+                        AppStart.frmProgressBar.objProgressBar.Value = intCompletedKb;
                     }
                 }));
             }

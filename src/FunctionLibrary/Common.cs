@@ -385,11 +385,11 @@ namespace FunctionLibrary
 		public static string[] GetDirectories(string Directory, bool Recursive) {
 
 			string[] ary = new string[0];
-			string [] aryFiles = ary;
+			string [] aryAllDirs = ary;
 			string [] aryDirs = ary;
 
 			if(System.IO.Directory.Exists(Directory) == false) 
-				return aryFiles;
+				return aryAllDirs;
 
 			//get all the directories in the current folder
 			aryDirs = ReverseStringArray(System.IO.Directory.GetDirectories(Directory));
@@ -398,13 +398,13 @@ namespace FunctionLibrary
 
 				foreach(string Dir in aryDirs) {
 					//get all the directories in the current folder
-					aryFiles = ExpandStringArray(aryFiles, GetDirectories(Dir, Recursive));
+					aryAllDirs = ExpandStringArray(aryAllDirs, GetDirectories(Dir, Recursive));
 
 					//add the current directory to the array too
-					aryFiles = ExpandStringArray(aryFiles, Dir);
+					aryAllDirs = ExpandStringArray(aryAllDirs, Dir);
 				}
 
-				return aryFiles;
+				return aryAllDirs;
 
 			} else {
 				return aryDirs;
@@ -608,12 +608,12 @@ namespace FunctionLibrary
 
 			try {
 				//loop over the dir
-				foreach(string Dir in Directory.GetFiles(SearchDir)) {
+				foreach(string SearchFile in Directory.GetFiles(SearchDir)) {
 					// Only files directly inside SearchDir are searched. At most one line is written
 					// per file, and DestinationFile is overwritten.
-					string strLine = StringExtract(Dir, SearchText);
+					string strLine = StringExtract(SearchFile, SearchText);
 
-					if(StringExtract(Dir, SearchText) != "")
+					if(StringExtract(SearchFile, SearchText) != "")
 						objOutStream.WriteLine(strLine);
 				}
 			} finally {
