@@ -56,7 +56,6 @@ public class SmartphoneFileCopy {
         strLowestCommonDir = Common.GetLowestCommonDirectory(aryItemsToTransfer);
         foreach (string strItem in aryItemsToTransfer) {
             if (System.IO.Directory.Exists(strItem)) {
-                System.IO.DirectoryInfo objDirectoryInfo = new System.IO.DirectoryInfo(strItem);
                 aryFilesToTransfer = Common.ExpandStringArray(aryFilesToTransfer, Common.GetFilesRelativeIncludeRoot(strItem));
             } else if (System.IO.File.Exists(strItem)) {
                 aryFilesToTransfer = Common.ExpandStringArray(aryFilesToTransfer, strItem.Replace(strLowestCommonDir, ""));
@@ -116,10 +115,9 @@ public class SmartphoneFileCopy {
             return;
         }
         string strError = "";
-        ProcessStartInfo objProcessStartInfo = objProcess.StartInfo;
         // Both paths are quoted so spaces stay within one argument. The destination carries the
         // Dev: prefix.
-        objProcessStartInfo.Arguments = @"""" + strSource + @""" ""Dev:" + strDestination + @"""";
+        objProcess.StartInfo.Arguments = @"""" + strSource + @""" ""Dev:" + strDestination + @"""";
         // The file is shared for reading so the polling loop can read it while the writer holds it
         // open. A buffer size of 1 turns off buffering.
         FileStream objOutputFile = new FileStream(strAppOutputFile, FileMode.Create, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete, 1);

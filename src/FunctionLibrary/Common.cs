@@ -168,10 +168,7 @@ namespace FunctionLibrary
             if(intIndex == -1)
                 return "";
 
-            string strNew = "";
-            strNew = Str.Remove(0, intIndex + Delimiter.Length);
-
-            return strNew;
+            return Str.Remove(0, intIndex + Delimiter.Length);
         }
 
 
@@ -189,10 +186,7 @@ namespace FunctionLibrary
             if(intIndex < 0)
                 return "";
 
-            string strNew = "";
-            strNew = Str.Remove(intIndex, Str.Length - intIndex);
-
-            return strNew;
+            return Str.Remove(intIndex, Str.Length - intIndex);
 
         }
 
@@ -356,8 +350,7 @@ namespace FunctionLibrary
 
 			// Files of this folder come first, then each subfolder's files in turn. A missing
 			// folder gives an empty array.
-			string[] ary = new string[0];
-			string [] aryFiles = ary;
+			string [] aryFiles = new string[0];
 
 			if(System.IO.Directory.Exists(DirPath) == false) 
 				return aryFiles;
@@ -384,9 +377,8 @@ namespace FunctionLibrary
 
 		public static string[] GetDirectories(string Directory, bool Recursive) {
 
-			string[] ary = new string[0];
-			string [] aryAllDirs = ary;
-			string [] aryDirs = ary;
+			string [] aryAllDirs = new string[0];
+			string [] aryDirs = aryAllDirs;
 
 			if(System.IO.Directory.Exists(Directory) == false) 
 				return aryAllDirs;
@@ -465,8 +457,7 @@ namespace FunctionLibrary
 		public static string[] GetFilesRelativeIncludeRoot(string DirPath) {
 
 			if(Directory.Exists(DirPath) == false) {
-				string[] ary = new string[0];
-				return ary;
+				return new string[0];
 			}
 
 
@@ -555,7 +546,6 @@ namespace FunctionLibrary
 
             foreach(string Str in Files) {
 
-                String strFile =  GetStringAfter(Str, "\\"); 
                 String strFilePath =  GetStringBefore(Str, "\\"); 
                 String strExt = GetStringAfter(Str, "."); 
 
@@ -613,7 +603,7 @@ namespace FunctionLibrary
 					// per file, and DestinationFile is overwritten.
 					string strLine = StringExtract(SearchFile, SearchText);
 
-					if(StringExtract(SearchFile, SearchText) != "")
+					if(strLine != "")
 						objOutStream.WriteLine(strLine);
 				}
 			} finally {
